@@ -1,8 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Windows;
-using DAXDesktopUI.Windows.Controls;
-using DAXDesktopUI.Windows.MainWindow;
+using DAX;
 
 namespace DAXDesktopUI.APIManager
 {

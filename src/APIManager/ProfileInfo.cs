@@ -49,6 +49,10 @@ namespace DAXDesktopUI.APIManager
                         }
                     }
                     SetProperty(ref isActive, value, nameof(IsActive));
+                    if (value)
+                    {
+                        FentetiaGateway.TrackFeatureTime("Profile", Name);
+                    }
                     isCallback = false;
                 }
             }

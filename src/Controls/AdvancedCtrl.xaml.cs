@@ -351,6 +351,11 @@ namespace DAXDesktopUI.Controls
                 GEQPanel.Focus();
         }
 
+        private void ResetBtn_Click(object sender, RoutedEventArgs e)
+        {
+            _viewModel.ResetGEQ();
+        }
+
         /// <summary>
         /// This mirrors the CreateGEQImage handler. Font shrinking repeats until the text has two
         /// lines or fewer, and single-line text breaks after its last space.

@@ -132,6 +132,17 @@ namespace DAXDesktopUI.ViewModel
             }
         }
 
+        /// <summary>
+        /// True while some output can be tuned with a peripheral.
+        /// </summary>
+        public bool HasMultiOutput
+        {
+            get
+            {
+                return OutputsViewModel.TunableEndpoints.Count > 0;
+            }
+        }
+
 
         private string _speakerMode;
         public string SpeakerMode
