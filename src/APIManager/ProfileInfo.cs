@@ -14,7 +14,7 @@ namespace DAXDesktopUI.APIManager
 
         /// <summary>
         /// Set before assigning IsActive from backend state so the change is not pushed back. It is
-        /// cleared only when IsActive actually changes.
+        /// cleared by that assignment, whether or not IsActive changes.
         /// </summary>
         public bool isCallback;
 
@@ -53,8 +53,8 @@ namespace DAXDesktopUI.APIManager
                     {
                         FentetiaGateway.TrackFeatureTime("Profile", Name);
                     }
-                    isCallback = false;
                 }
+                isCallback = false;
             }
         }
 

@@ -115,10 +115,10 @@ namespace DAXDesktopUI.ViewModel
                         }
 
                         SetProperty(ref isFentetiaEnable, value, "IsFentetiaEnable");
-                        // isCallback is cleared only after a change is applied. When the value did
-                        // not differ, it keeps whatever was set before.
-                        isCallback = false;
                     }
+                    // isCallback marks one callback's assignment only, so it is cleared even when
+                    // the value did not differ, as when the service echoes the user's own change.
+                    isCallback = false;
                 }
             }
         }
