@@ -96,13 +96,15 @@ namespace DAXDesktopUI.ViewModel
             SetGEQLevels(new int[_geqLevels.Length]);
         }
 
+        /// <summary>
+        /// The service tells of the change through GEQLevelsChanged, which raises the bands'
+        /// change, as it does for the feature toggles.
+        /// </summary>
         private void SetGEQLevels(int[] levels)
         {
             _geqLevels = levels;
             _api.GEQLevels = levels;
             FentetiaGateway.TrackFeatureChange("GEQ");
-            OnPropertyChanged("Item[]");
-            OnPropertyChanged(nameof(CanReset));
         }
 
         public bool BassEnhancerEnable
