@@ -148,7 +148,7 @@ namespace DAXDesktopUI.Controls
             RenderTargetBitmap bmp = new RenderTargetBitmap((int)(ImgPannel.Width * DPIRate),
                 (int)(ImgPannel.Height * DPIRate), DPI, DPI, PixelFormats.Pbgra32);
             bmp.Render(this);
-            FileStream fs = new FileStream(filePath, FileMode.OpenOrCreate);
+            FileStream fs = new FileStream(filePath, FileMode.Create);
 
             PngBitmapEncoder enc = new PngBitmapEncoder();
             enc.Frames.Add(BitmapFrame.Create(bmp));
