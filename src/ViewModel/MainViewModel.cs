@@ -59,9 +59,8 @@ namespace DAXDesktopUI.ViewModel
             get { return isGEQLevelsChanged; }
             set
             {
-                if (isFentetiaEnable != value)
+                if (isGEQLevelsChanged != value)
                 {
-                    isGEQLevelsChanged = value;
                     SetProperty(ref isGEQLevelsChanged, value, "IsGEQLevelsChanged");
                     isGEQLevelsChanged = false;
                 }
