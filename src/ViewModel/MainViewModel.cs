@@ -234,10 +234,11 @@ namespace DAXDesktopUI.ViewModel
         {
             get
             {
+                Microsoft.Win32.RegistryKey Key = null;
                 try
                 {
-                    // Open HKEY_CURRENT_USER\Software for reading.
-                    Microsoft.Win32.RegistryKey Key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Fentetia\DAX");
+                    // Opened for writing too, because a missing value is created below.
+                    Key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Fentetia\DAX", true);
 
                     if (Key == null)
                     {
@@ -254,7 +255,6 @@ namespace DAXDesktopUI.ViewModel
 
                     // Get the value of DAXDesktopUI from RegistryKey.
                     string UIMode = Key.GetValue("DAXDesktopUI").ToString();
-                    Key.Close();
                     if (UIMode == "fullmode")
                         _isWidgetMode = false;
                     else
@@ -262,6 +262,13 @@ namespace DAXDesktopUI.ViewModel
                 }
                 catch (Exception)
                 {
+                }
+                finally
+                {
+                    if (Key != null)
+                    {
+                        Key.Close();
+                    }
                 }
                 // On a registry error, the last cached value is returned.
                 return _isWidgetMode;
@@ -290,10 +297,16 @@ namespace DAXDesktopUI.ViewModel
                     {
                         KeyX.SetValue("DAXDesktopUI", "fullmode");
                     }
-                    Key.Close();
                 }
                 catch (Exception )
                 {
+                }
+                finally
+                {
+                    if (KeyX != null)
+                    {
+                        KeyX.Close();
+                    }
                 }
 
                 // The change is raised even if the registry write failed, so the view follows the
