@@ -127,9 +127,9 @@ namespace DAXDesktopUI.ViewModel
                     {
                         // Update the curret peripheral info for the endpoint.                    
                         int peripheralIndex = _apiEndpoint.GetSelectedPeripheral(i);
-                        // An index outside 0..count-1, for example -1, leaves the endpoint's
-                        // Peripheral null.
-                        if ((peripheralIndex >= 0) && (peripheralIndex < peripheralCount))
+                        // An index outside the peripherals loaded, for example -1, leaves the
+                        // endpoint's Peripheral null.
+                        if ((peripheralIndex >= 0) && (peripheralIndex < _allPeripherals.Count))
                         {
                             endpoint.Peripheral = _allPeripherals[peripheralIndex];
                         }
