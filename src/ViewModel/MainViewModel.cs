@@ -374,6 +374,16 @@ namespace DAXDesktopUI.ViewModel
             Initialize();
 
             InitProfiles();
+
+            // The outputs model reloads its list off the UI thread after an endpoint change, so
+            // HasMultiOutput is raised again once that list is filled.
+            _outpusViewModel.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(OutputsWndViewModel.TunableEndpoints))
+                {
+                    OnPropertyChanged(nameof(HasMultiOutput));
+                }
+            };
         }
 
         private void Initialize()

@@ -53,14 +53,14 @@ namespace DAXDesktopUI.ViewModel
         private void DAXEvents_EndpointChanged(int endpointIndex)
         {
             // Reloads off the UI thread. The lock in LoadDataFromAPI keeps two reloads from
-            // interleaving.
+            // interleaving, and keeps the lists' readers from seeing them half filled.
             Task.Run(() =>
             {
                 LoadDataFromAPI();
-            });
 
-            // We still update the UI even though the window will close (if opened) to avoid any exception
-            OnPropertyChanged(nameof(TunableEndpoints));
+                // We still update the UI even though the window will close (if opened) to avoid any exception
+                OnPropertyChanged(nameof(TunableEndpoints));
+            });
         }
 
         private void LoadDataFromAPI()
@@ -77,7 +77,10 @@ namespace DAXDesktopUI.ViewModel
 
         public void UpdateSelectedPeripheral()
         {
-            DefaultEndpoint = _allEndpoints.FirstOrDefault(t => t.IsDefaultDevice);
+            lock (_allPeripherals)
+            {
+                DefaultEndpoint = _allEndpoints.FirstOrDefault(t => t.IsDefaultDevice);
+            }
         }
 
         /// <summary>
@@ -147,7 +150,7 @@ namespace DAXDesktopUI.ViewModel
         /// Recomputed on every read. Distinct keeps first-seen order, so brands A, B, A give [A,
         /// B].
         /// </summary>
-        public List<string> AllBrands { get => _allPeripherals.Select(t => t.Brand).Distinct().ToList(); }
+        public List<string> AllBrands { get { lock (_allPeripherals) { return _allPeripherals.Select(t => t.Brand).Distinct().ToList(); } } }
 
         public string SelectedBrand
         {
@@ -192,9 +195,9 @@ namespace DAXDesktopUI.ViewModel
         }
 
         /// <summary>
-        /// Gets the peripherals for selected brand
+        /// Gets the peripherals for selected brand, copied under the reload's lock
         /// </summary>
-        private IEnumerable<PeripheralInfo> SelectablePeripherals => _allPeripherals.Where(t => t.Brand == this.SelectedBrand);
+        private IEnumerable<PeripheralInfo> SelectablePeripherals { get { lock (_allPeripherals) { return _allPeripherals.Where(t => t.Brand == this.SelectedBrand).ToList(); } } }
 
         /// <summary>
         /// Gets the selected peripheral info
@@ -246,7 +249,7 @@ namespace DAXDesktopUI.ViewModel
         /// <summary>
         /// Gets tunable endpoints
         /// </summary>
-        public List<EndpointInfo> TunableEndpoints { get => _allEndpoints.Where(t => t.FactorName == "Headphones" || (t.FactorName == "Speakers" && (t.FriendlyName.Contains("USB") || t.FriendlyName.Contains("HDMI")))).ToList(); }
+        public List<EndpointInfo> TunableEndpoints { get { lock (_allPeripherals) { return _allEndpoints.Where(t => t.FactorName == "Headphones" || (t.FactorName == "Speakers" && (t.FriendlyName.Contains("USB") || t.FriendlyName.Contains("HDMI")))).ToList(); } } }
 
         /// <summary>
         /// Gets or sets selected endpoint
