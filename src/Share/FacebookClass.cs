@@ -56,6 +56,7 @@ namespace DAXDesktopUI.Share
             if (e.Uri.ToString().Contains("error=access_denied"))
             {
                 CloseWindow();
+                return;
             }
 
             try
