@@ -41,7 +41,10 @@ namespace DAXDesktopUI.Controls
                 _appControlResources = Application.Current.Resources.MergedDictionaries.FirstOrDefault(
                     t => t.Source != null && t.Source.OriginalString == "Styles/ControlsResources.xaml");
                 AdjustDrawResources();
-                SystemParameters.StaticPropertyChanged += SystemParameters_StaticPropertyChanged;
+                // The static event is left while the control is out of the tree, so it does not
+                // hold the control.
+                Loaded += (sender, e) => SystemParameters.StaticPropertyChanged += SystemParameters_StaticPropertyChanged;
+                Unloaded += (sender, e) => SystemParameters.StaticPropertyChanged -= SystemParameters_StaticPropertyChanged;
             }
    
             // The ShowDuration milliseconds are truncated to whole seconds, so 2500 ms gives 2 s
