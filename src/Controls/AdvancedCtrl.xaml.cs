@@ -185,9 +185,11 @@ namespace DAXDesktopUI.Controls
             tm = DateTime.Now.Ticks;
 
             PointCollection pc = new PointCollection();
-            // The thumb comes from firstSlider's template, so that template must already be
-            // applied, and all sliders are assumed to share its height.
+            // The thumb comes from firstSlider's template, and all sliders are assumed to share its
+            // height. While the control has never been shown the template is not applied yet; the
+            // first layout's SizeChanged draws the curve then.
             Thumb thumb = firstSlider.Template.FindName("Thumb", firstSlider) as Thumb;
+            if (thumb == null) return;
             int i = 0;
 
             foreach (UIElement sd in gridSliders.Children)
