@@ -26,7 +26,7 @@ namespace DAXDesktopUI.Controls
             get
             {
                 if (Owner is GEQSlider)
-                    return ((Owner as GEQSlider) as GEQSlider).GetNarValueString();
+                    return ((GEQSlider)Owner).GetNarValueString();
                 return ((Owner as RangeBase).Value).ToString();
             }
         }
