@@ -25,18 +25,18 @@ namespace DAXDesktopUI.ViewModel
             get
             {
                 // Computed once and cached until the setter assigns a value. With zero endpoints,
-                // or none whose fourth flag is true, the result is true.
+                // or none that is the default, the result is true.
                 if (isNoDefaultEndpoint == null)
                 {
                     int deviceCount = _apiEndpoint.EndpointCount;
                     isNoDefaultEndpoint = true;
                     for (int i = 0; i < deviceCount; i++)
                     {
-                        string temp;
-                        uint temp2;
-                        bool temp3, temp4;
-                        _apiEndpoint.GetEndpointData(i, out temp,out temp2, out temp3, out temp4);
-                        if (temp4)
+                        string friendlyName;
+                        uint formFactor;
+                        bool isOffloaded, isDefault;
+                        _apiEndpoint.GetEndpointData(i, out friendlyName,out formFactor, out isOffloaded, out isDefault);
+                        if (isDefault)
                         {
                             isNoDefaultEndpoint = false;
                             break;
@@ -148,15 +148,15 @@ namespace DAXDesktopUI.ViewModel
         {
             get
             {
-                int temp = -1;
+                int deviceMode = -1;
                 try
                 {
                     // Stays "Default" when DeviceMode is -1 or when reading it throws.
                     _speakerMode = "Default";
-                    temp = _api.DeviceMode;
-                    if (temp != -1)
+                    deviceMode = _api.DeviceMode;
+                    if (deviceMode != -1)
                     {
-                        _speakerMode = _api.GetDeviceModeName(temp);
+                        _speakerMode = _api.GetDeviceModeName(deviceMode);
                         _speakerMode = FormatSpeakerMode(_speakerMode);
                     }
                 }
