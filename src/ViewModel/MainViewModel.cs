@@ -49,7 +49,6 @@ namespace DAXDesktopUI.ViewModel
             set
             {
                     SetProperty<bool?>(ref isNoDefaultEndpoint, value, "IsNoDefaultEndpoint");
-                    isNoDefaultEndpoint = value;
             }
         }
 
