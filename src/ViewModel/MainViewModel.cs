@@ -274,27 +274,25 @@ namespace DAXDesktopUI.ViewModel
             }
             set
             {
-                Microsoft.Win32.RegistryKey KeyX = null;
+                Microsoft.Win32.RegistryKey Key = null;
                 try
                 {
                     // Open HKEY_CURRENT_USER\Software for writing.
-                    Microsoft.Win32.RegistryKey Key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Fentetia\DAX", true);
+                    Key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Fentetia\DAX", true);
                     if (Key == null)
                     {
                         // If the RegSubKey does not exist,create it.
                         Key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\Fentetia\DAX");
                     }
-                    // If the RegSubKey exists,use it.
-                    KeyX = Key;
 
                     // Set the value of DAXDesktopUI.
                     if (value == true)
                     {
-                        KeyX.SetValue("DAXDesktopUI", "widgetmode");
+                        Key.SetValue("DAXDesktopUI", "widgetmode");
                     }
                     else
                     {
-                        KeyX.SetValue("DAXDesktopUI", "fullmode");
+                        Key.SetValue("DAXDesktopUI", "fullmode");
                     }
                 }
                 catch (Exception )
@@ -302,9 +300,9 @@ namespace DAXDesktopUI.ViewModel
                 }
                 finally
                 {
-                    if (KeyX != null)
+                    if (Key != null)
                     {
-                        KeyX.Close();
+                        Key.Close();
                     }
                 }
 
