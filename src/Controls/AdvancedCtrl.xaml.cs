@@ -215,7 +215,6 @@ namespace DAXDesktopUI.Controls
         private long tm;
         private void Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            Slider sldr = (Slider)sender;
             // ValueChanged already fires while InitializeComponent runs and the ranges are set,
             // before the template and layout exist.
             if (IsLoaded)
